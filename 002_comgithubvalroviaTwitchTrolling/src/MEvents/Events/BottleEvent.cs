@@ -1,0 +1,40 @@
+using BepInEx.Configuration;
+using com.github.valrovia.TwitchTrolling.Helpers;
+using com.github.valrovia.TwitchTrolling.MEvents.BaseEvents;
+using com.github.valrovia.TwitchTrolling.Twitch.Objects;
+using REPOLib.Modules;
+using UnityEngine;
+
+namespace com.github.valrovia.TwitchTrolling.MEvents.Events
+{
+    [MEventRegister]
+    class BottleEvent : MEventPhysTrapDrop
+    {
+        public override string Name => "Bottle";
+        public override bool EnabledByDefault => true;
+        public override int DefaultBitsPrice => 111;
+        public override int DefaultEventSFXVolume => 200;
+        public override float DefaultDuration => 15;
+        public override int DefaultSpawnCount => 13;
+        public override float DefaultRadius => 3;
+        public override bool DefaultGrabbable => true;
+
+        // Events
+        private PrefabRef _valuableObjectRef;
+
+        protected override void Execute(ViewerData viewerData, PlayerAvatar targetPlayerAvatar)
+        {
+            // Looked up on the first execution and reused afterwards. A null result is retried
+            // next time.
+            _valuableObjectRef ??= ValuableHelper.GetValuableByName("Valuable Manor Bottle");
+
+            base.Execute(viewerData, targetPlayerAvatar);
+        }
+
+        public override GameObject SpawnPhysObject(Vector3 position)
+        {
+            // Each bottle gets its own random rotation.
+            return Valuables.SpawnValuable(_valuableObjectRef, position, Random.rotation);
+        }
+    }
+}

@@ -1,0 +1,85 @@
+// The host example: does the host's part and no more. It steps the engine stand-in's clock in real
+// time, has the loader stand-in load the plug-ins, and reads its input lines (see README).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using BepInEx.Bootstrap;
+using com.github.valrovia.MetadataUtils.Extensions;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+var lines = new BlockingCollection<string>();
+new Thread(() =>
+{
+    for (string line; (line = Console.ReadLine()) != null;)
+    {
+        lines.Add(line);
+    }
+
+    lines.CompleteAdding();
+}) { IsBackground = true }.Start();
+
+Chainloader.LoadPlugins(typeof(com.github.valrovia.MetadataUtils.MyPluginInfo).Assembly);
+
+var objects = new Dictionary<string, GameObject>();
+var clock = Stopwatch.StartNew();
+double last = 0, waitUntil = 0;
+while (true)
+{
+    double now = clock.Elapsed.TotalSeconds;
+    EngineLoop.Step((float)(now - last));
+    last = now;
+    if (now < waitUntil)
+    {
+        Thread.Sleep(20);
+        continue;
+    }
+
+    if (!lines.TryTake(out string line, 20))
+    {
+        if (lines.IsCompleted)
+        {
+            break;
+        }
+
+        continue;
+    }
+
+    string[] words = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+    string command = words.Length > 0 ? words[0] : "";
+    string Word(int index) => words.Length > index ? words[index] : "";
+    GameObject Named(string name) => objects.TryGetValue(name, out GameObject found) && found != null ? found : objects[name] = new GameObject(name);
+
+    switch (command)
+    {
+        case "quit":
+            return;
+        case "wait":
+            waitUntil = now + double.Parse(Word(1), System.Globalization.CultureInfo.InvariantCulture);
+            break;
+        case "scene":
+            SceneManager.LoadScene(Word(1));
+            Console.WriteLine($"> scene \"{Word(1)}\" loaded");
+            break;
+        case "tag":
+            Named(Word(1)).GetOrCreateMetadata().Set(Word(2), Word(3));
+            Console.WriteLine($"> {Word(1)}: {Word(2)} = {Word(3)}");
+            break;
+        case "keep":
+            UnityEngine.Object.DontDestroyOnLoad(Named(Word(1)));
+            Console.WriteLine($"> {Word(1)} is kept across scene loads");
+            break;
+        case "show":
+            string value = null;
+            bool found = objects.TryGetValue(Word(1), out GameObject shown) && shown.TryGetMetadata(out var metadata) && metadata.TryGet(Word(2), out value);
+            Console.WriteLine(found ? $"> {Word(1)}: {Word(2)} = {value}" : $"> {Word(1)}: no metadata \"{Word(2)}\"");
+            break;
+        case "":
+            break;
+        default:
+            Console.WriteLine($"> unknown line \"{line}\"");
+            break;
+    }
+}

@@ -16,7 +16,9 @@ internal static class Loader
     static Loader()
     {
         BepInEx.Logging.Logger.LineWritten += Log.Add;
-        Chainloader.LoadPlugins(typeof(com.github.valrovia.MetadataUtils.MyPluginInfo).Assembly);
+        Chainloader.LoadPlugins(
+            typeof(com.github.valrovia.PlayerDamageTracker.MyPluginInfo).Assembly,
+            typeof(com.github.valrovia.MetadataUtils.MyPluginInfo).Assembly);
     }
 
     public static void Load()

@@ -21,7 +21,11 @@ new Thread(() =>
     lines.CompleteAdding();
 }) { IsBackground = true }.Start();
 
-Chainloader.LoadPlugins(typeof(com.github.valrovia.MetadataUtils.MyPluginInfo).Assembly);
+Chainloader.LoadPlugins(
+    typeof(com.github.valrovia.MetadataUtils.MyPluginInfo).Assembly,
+    typeof(com.github.valrovia.PlayerDamageTracker.MyPluginInfo).Assembly);
+PlayerAvatar player = StandInWorld.SpawnPlayer("Streamer");
+UnityEngine.Object.DontDestroyOnLoad(player);
 
 var objects = new Dictionary<string, GameObject>();
 var clock = Stopwatch.StartNew();
@@ -75,6 +79,11 @@ while (true)
             string value = null;
             bool found = objects.TryGetValue(Word(1), out GameObject shown) && shown.TryGetMetadata(out var metadata) && metadata.TryGet(Word(2), out value);
             Console.WriteLine(found ? $"> {Word(1)}: {Word(2)} = {value}" : $"> {Word(1)}: no metadata \"{Word(2)}\"");
+            break;
+        case "hit":
+            EnemyParent enemy = StandInWorld.SpawnEnemy(Word(1), player.transform.position);
+            UnityEngine.Object.Destroy(enemy.gameObject, 0.1f);
+            Console.WriteLine($"> {Word(1)} hits {player.playerName}");
             break;
         case "":
             break;

@@ -4,12 +4,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using BepInEx.Logging;
 using UnityEngine;
 
 namespace BepInEx.Bootstrap;
 
 public static class Chainloader
 {
+    private static readonly ManualLogSource s_Log = Logger.CreateLogSource("BepInEx");
+
     public static Dictionary<string, PluginInfo> PluginInfos { get; } = new Dictionary<string, PluginInfo>();
 
     public static GameObject ManagerObject { get; private set; }
@@ -32,7 +35,7 @@ public static class Chainloader
                 .All(dependency => PluginInfos.ContainsKey(dependency.DependencyGUID) || !pending.Any(other => other.GetCustomAttribute<BepInPlugin>().GUID == dependency.DependencyGUID)));
             if (next == null)
             {
-                Console.WriteLine("[Error  :   BepInEx] Circular plug-in dependencies: " + string.Join(", ", pending));
+                s_Log.Log(LogLevel.Error, "Circular plug-in dependencies: " + string.Join(", ", pending));
                 return;
             }
 
@@ -41,11 +44,11 @@ public static class Chainloader
             string missing = next.GetCustomAttributes<BepInDependency>().Select(dependency => dependency.DependencyGUID).FirstOrDefault(guid => !PluginInfos.ContainsKey(guid));
             if (missing != null)
             {
-                Console.WriteLine($"[Error  :   BepInEx] Could not load [{metadata.Name}] because it depends on [{missing}], which was not loaded");
+                s_Log.Log(LogLevel.Error, $"Could not load [{metadata.Name}] because it depends on [{missing}], which was not loaded");
                 continue;
             }
 
-            Console.WriteLine($"[Info   :   BepInEx] Loading [{metadata.Name} {metadata.Version}]");
+            s_Log.Log(LogLevel.Info, $"Loading [{metadata.Name} {metadata.Version}]");
             var info = new PluginInfo { Metadata = metadata, Location = next.Assembly.Location };
             PluginInfos[metadata.GUID] = info;
             info.Instance = (BaseUnityPlugin)ManagerObject.AddComponent(next);

@@ -144,19 +144,32 @@ public class Transform : Component, IEnumerable
 
     public Transform root => parent == null ? this : parent.root;
 
+    public Vector3 localPosition { get; set; }
+
+    public Vector3 position
+    {
+        get => parent == null ? localPosition : parent.position + localPosition;
+        set => localPosition = parent == null ? value : value - parent.position;
+    }
+
     public int childCount => Children.Count;
 
     public Transform GetChild(int index) => Children[index];
 
     public IEnumerator GetEnumerator() => Children.ToArray().GetEnumerator();
 
-    public void SetParent(Transform newParent, bool worldPositionStays = true) => SetParentInternal(newParent);
+    public void SetParent(Transform newParent, bool worldPositionStays = true) => SetParentInternal(newParent, worldPositionStays);
 
-    internal void SetParentInternal(Transform newParent)
+    internal void SetParentInternal(Transform newParent, bool worldPositionStays = false)
     {
+        Vector3 worldPosition = position;
         parent?.Children.Remove(this);
         parent = newParent;
         newParent?.Children.Add(this);
+        if (worldPositionStays)
+        {
+            position = worldPosition;
+        }
     }
 
     public Transform Find(string path)

@@ -188,7 +188,7 @@ internal static class PlayerHealthExtensions
             return;
         }
 
-        Logger.LogDebug($"[{nameof(PlayerHealthExtensions)}] ProcessHurtCaller_HurtCollider() You were damaged by something else. \"{hurtCollider.GetHierarchyPath()}\"");
+        Logger.LogDebug($"[{nameof(PlayerHealthExtensions)}] ProcessHurtCaller_HurtCollider() You were damaged by something else. \"{hurtCollider.transform.GetHierarchyPath()}\"");
         Events.InvokeOnDamagedByOther(hurtCollider);
 
         if (playerWasKilled)

@@ -56,7 +56,7 @@ internal static class PlayerTumbleExtensions
         }
 
         // EnemyParent
-        if (caller is Component component && component.TryGetComponentInParent(out EnemyParent enemyParent))
+        if (caller is Component component && component.TryGetComponentInParents(out EnemyParent enemyParent))
         {
             LastImpactHurtSetEnemy = enemyParent;
         }

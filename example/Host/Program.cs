@@ -4,6 +4,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using BepInEx.Bootstrap;
 using com.github.valrovia.MetadataUtils.Extensions;
@@ -21,11 +23,21 @@ new Thread(() =>
     lines.CompleteAdding();
 }) { IsBackground = true }.Start();
 
+// The renderer's part: each text that appears or changes on screen, without its rich-text tags.
+TMPro.TextMeshProUGUI.Rendered += text =>
+{
+    if (text.text.Length > 0)
+    {
+        Console.WriteLine("[Screen] " + Regex.Replace(text.text, "<[^>]*>", ""));
+    }
+};
+
+RunManager run = StandInWorld.StartGame();
 Chainloader.LoadPlugins(
     typeof(com.github.valrovia.MetadataUtils.MyPluginInfo).Assembly,
-    typeof(com.github.valrovia.PlayerDamageTracker.MyPluginInfo).Assembly);
-PlayerAvatar player = StandInWorld.SpawnPlayer("Streamer");
-UnityEngine.Object.DontDestroyOnLoad(player);
+    typeof(com.github.valrovia.PlayerDamageTracker.MyPluginInfo).Assembly,
+    typeof(com.github.valrovia.TwitchTrolling.MyPluginInfo).Assembly,
+    typeof(TwitchChatAPI.API).Assembly);
 
 var objects = new Dictionary<string, GameObject>();
 var clock = Stopwatch.StartNew();
@@ -51,15 +63,35 @@ while (true)
         continue;
     }
 
+    if (line.StartsWith('@') || line.StartsWith(':'))
+    {
+        TwitchChatAPI.API.ReceiveLine(line);
+        continue;
+    }
+
     string[] words = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
     string command = words.Length > 0 ? words[0] : "";
     string Word(int index) => words.Length > index ? words[index] : "";
     GameObject Named(string name) => objects.TryGetValue(name, out GameObject found) && found != null ? found : objects[name] = new GameObject(name);
 
+    PlayerAvatar player = PlayerAvatar.instance;
     switch (command)
     {
         case "quit":
+            Application.Quit();
             return;
+        case "menu":
+        case "truck":
+        case "level":
+            run.ChangeLevel(command == "menu" ? RunManager.MenuName : command == "truck" ? RunManager.TruckName : RunManager.LevelName);
+            Console.WriteLine($"> {run.levelCurrent}");
+            break;
+        case "click":
+            string label = line.Trim().Substring(command.Length).Trim();
+            MenuLib.MonoBehaviors.REPOButton button = UnityEngine.Object.FindObjectsOfType<MenuLib.MonoBehaviors.REPOButton>().LastOrDefault(found => found.labelTMP.text == label);
+            Console.WriteLine(button == null ? $"> no button \"{label}\"" : $"> clicked \"{label}\"");
+            button?.onClick?.Invoke();
+            break;
         case "wait":
             waitUntil = now + double.Parse(Word(1), System.Globalization.CultureInfo.InvariantCulture);
             break;
@@ -79,6 +111,9 @@ while (true)
             string value = null;
             bool found = objects.TryGetValue(Word(1), out GameObject shown) && shown.TryGetMetadata(out var metadata) && metadata.TryGet(Word(2), out value);
             Console.WriteLine(found ? $"> {Word(1)}: {Word(2)} = {value}" : $"> {Word(1)}: no metadata \"{Word(2)}\"");
+            break;
+        case "hit" when player == null:
+            Console.WriteLine("> there is no player here");
             break;
         case "hit":
             EnemyParent enemy = StandInWorld.SpawnEnemy(Word(1), player.transform.position);

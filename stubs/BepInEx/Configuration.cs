@@ -135,7 +135,7 @@ public sealed class ConfigEntry<T> : ConfigEntryBase
     }
 }
 
-public sealed class ConfigFile
+public sealed class ConfigFile : IEnumerable<KeyValuePair<ConfigDefinition, ConfigEntryBase>>
 {
     private readonly List<ConfigEntryBase> _entries = new List<ConfigEntryBase>();
     private readonly Dictionary<(string, string), string> _loadedValues = new Dictionary<(string, string), string>();
@@ -167,7 +167,9 @@ public sealed class ConfigFile
 
     public string ConfigFilePath { get; }
 
-    public IEnumerable<ConfigEntryBase> Entries => _entries;
+    public IEnumerator<KeyValuePair<ConfigDefinition, ConfigEntryBase>> GetEnumerator() => _entries.Select(entry => new KeyValuePair<ConfigDefinition, ConfigEntryBase>(entry.Definition, entry)).GetEnumerator();
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
     public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) => Bind(section, key, defaultValue, new ConfigDescription(description));
 

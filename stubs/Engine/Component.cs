@@ -146,6 +146,22 @@ public class Transform : Component, IEnumerable
 
     public Vector3 localPosition { get; set; }
 
+    public Quaternion rotation { get; set; }
+
+    public Vector3 eulerAngles => rotation.eulerAngles;
+
+    public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation)
+    {
+        this.localPosition = localPosition;
+        rotation = localRotation;
+    }
+
+    public void SetAsLastSibling()
+    {
+        parent?.Children.Remove(this);
+        parent?.Children.Add(this);
+    }
+
     public Vector3 position
     {
         get => parent == null ? localPosition : parent.position + localPosition;

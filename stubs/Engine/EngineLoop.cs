@@ -14,8 +14,6 @@ public static class EngineLoop
     private static readonly List<(Object target, float at)> s_Destroys = new List<(Object, float)>();
     private static float s_FixedAccumulator;
 
-    public static event Action FixedStepped;
-
     /// <summary>
     /// Advances the clock by dt seconds and runs one frame.
     /// </summary>
@@ -27,7 +25,11 @@ public static class EngineLoop
         {
             s_FixedAccumulator -= Time.fixedDeltaTime;
             ForEachActive(behaviour => behaviour.Send("FixedUpdate"));
-            FixedStepped?.Invoke();
+            foreach (Rigidbody body in GameObject.All.Where(gameObject => gameObject.activeInHierarchy).SelectMany(gameObject => gameObject.GetComponents<Rigidbody>()).ToList())
+            {
+                body.Integrate(Time.fixedDeltaTime);
+            }
+
             RunCoroutines(fixedPhase: true);
         }
 

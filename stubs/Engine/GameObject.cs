@@ -56,6 +56,8 @@ public sealed class GameObject : Object
         }
     }
 
+    internal void SetActiveInternal(bool value) => activeSelf = value;
+
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
     public Component AddComponent(Type componentType)

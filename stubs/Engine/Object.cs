@@ -1,8 +1,10 @@
 // Stand-in for Unity's UnityEngine.Object: Unity's null rule, Destroy at the end of the frame,
 // DontDestroyOnLoad.
+using System.Linq;
+
 namespace UnityEngine;
 
-public class Object
+public partial class Object
 {
     private static int s_NextInstanceId = 1;
     private readonly int _instanceId = s_NextInstanceId++;
@@ -15,6 +17,8 @@ public class Object
         get => _name;
         set => _name = value;
     }
+
+    public HideFlags hideFlags { get; set; }
 
     public int GetInstanceID() => _instanceId;
 
@@ -77,5 +81,10 @@ public class Object
         {
             obj.IsDestroyed = true;
         }
+    }
+
+    public static T[] FindObjectsOfType<T>() where T : Object
+    {
+        return GameObject.All.Where(gameObject => gameObject.activeInHierarchy).SelectMany(gameObject => gameObject.GetComponents<T>()).ToArray();
     }
 }

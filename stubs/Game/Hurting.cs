@@ -28,13 +28,49 @@ public class HurtCollider : MonoBehaviour
     }
 }
 
+/// <summary>
+/// An enemy spawned despawned stays hidden for a while before it appears.
+/// </summary>
 public class EnemyParent : MonoBehaviour
 {
     public string enemyName;
+    public GameObject EnableObject;
+
+    private float _despawnedTimer;
+
+    public bool Spawned => EnableObject == null || EnableObject.activeSelf;
+
+    public void Despawn(float time)
+    {
+        _despawnedTimer = time;
+        EnableObject?.SetActive(false);
+    }
+
+    private void Update()
+    {
+        if (_despawnedTimer > 0f && (_despawnedTimer -= Time.deltaTime) <= 0f)
+        {
+            EnableObject?.SetActive(true);
+        }
+    }
 }
 
 public class PhysGrabObject : MonoBehaviour
 {
+    public Rigidbody rb;
+    public PhysGrabObjectImpactDetector impactDetector;
+    public bool isEnemy;
+    public float grabDisableTimer;
+
+    private void Update()
+    {
+        grabDisableTimer -= Time.deltaTime;
+    }
+
+    public void DestroyPhysGrabObject()
+    {
+        Destroy(gameObject);
+    }
 }
 
 /// <summary>
@@ -48,6 +84,14 @@ public class PhysGrabObjectImpactDetector : MonoBehaviour
     public float radius = 3f;
 
     private float _cooldown;
+
+    /// <summary>
+    /// A valuable breaks and is gone.
+    /// </summary>
+    public void DestroyObject(bool effects, bool destroyedByPlayer)
+    {
+        Destroy(gameObject);
+    }
 
     private void FixedUpdate()
     {

@@ -1,7 +1,0 @@
-// Stand-in for Unity's Mathf.
-namespace UnityEngine;
-
-public static class Mathf
-{
-    public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
-}

@@ -32,6 +32,12 @@ TMPro.TextMeshProUGUI.Rendered += text =>
     }
 };
 
+AudioSource.Played += source => Console.WriteLine($"[Speakers] {source.name} plays {source.clip.length:F1} s of audio");
+
+// The stand-in web services on loopback; the plug-ins' hosts are pointed at them.
+var (_, servers) = StandIn.Servers.StandInServers.StartAsync("YOUR_CREATE_PAGE_TOKEN").GetAwaiter().GetResult();
+Environment.SetEnvironmentVariable("STANDIN_HOSTS", $"page-backend.example={servers};api.ivr.fi={servers};streamlabs.com={servers}");
+
 RunManager run = StandInWorld.StartGame();
 Chainloader.LoadPlugins(
     typeof(com.github.valrovia.MetadataUtils.MyPluginInfo).Assembly,

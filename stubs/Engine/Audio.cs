@@ -1,5 +1,7 @@
 // Stand-in for Unity's audio: AudioClip keeps its samples in memory; AudioSource plays a clip for
-// the clip's length of game time.
+// the clip's length of game time. The speakers' part is a static event raised with each play.
+using System;
+
 namespace UnityEngine;
 
 public sealed class AudioClip : Object
@@ -47,12 +49,18 @@ public class AudioSource : Behaviour
     public float maxDistance = 500f;
     public float spatialBlend;
 
+    /// <summary>
+    /// The speakers' part: raised when a source starts playing.
+    /// </summary>
+    public static event Action<AudioSource> Played;
+
     public bool isPlaying => _playing && clip != null && gameObject.activeInHierarchy && (loop || Time.time < _startTime + clip.length);
 
     public void Play()
     {
         _playing = true;
         _startTime = Time.time;
+        Played?.Invoke(this);
     }
 
     public void Stop()

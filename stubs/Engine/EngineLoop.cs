@@ -20,6 +20,7 @@ public static class EngineLoop
     public static void Step(float dt)
     {
         Time.Advance(dt);
+        StartNewBehaviours();
         s_FixedAccumulator += dt;
         while (s_FixedAccumulator >= Time.fixedDeltaTime)
         {
@@ -33,14 +34,7 @@ public static class EngineLoop
             RunCoroutines(fixedPhase: true);
         }
 
-        ForEachActive(behaviour =>
-        {
-            if (!behaviour.Started)
-            {
-                behaviour.Started = true;
-                behaviour.Send("Start");
-            }
-        });
+        StartNewBehaviours();
         ForEachActive(behaviour => behaviour.Send("Update"));
         RunCoroutines(fixedPhase: false);
 
@@ -60,6 +54,19 @@ public static class EngineLoop
         {
             Step(Math.Min(0.02f, seconds));
         }
+    }
+
+    // Start runs once, before a behaviour's first FixedUpdate or Update.
+    private static void StartNewBehaviours()
+    {
+        ForEachActive(behaviour =>
+        {
+            if (!behaviour.Started)
+            {
+                behaviour.Started = true;
+                behaviour.Send("Start");
+            }
+        });
     }
 
     internal static void ScheduleDestroy(Object target, float at) => s_Destroys.Add((target, at));

@@ -19,13 +19,9 @@ public class PlayerDamageTrackerTests : IDisposable
     public PlayerDamageTrackerTests()
     {
         Loader.Load();
-        _player = PlayerAvatar.instance != null ? PlayerAvatar.instance : StandInWorld.SpawnPlayer("Streamer");
-        Object.DontDestroyOnLoad(_player);
+        _player = Loader.EnterLevel();
         // Lets every 5-second window of an earlier test run out.
         EngineLoop.Run(6f);
-        _player.deadSet = false;
-        _player.playerHealth.health = 100;
-        _player.tumble.isTumbling = false;
         Events.OnDamagedByEnemy += OnDamagedByEnemy;
         Events.OnKilledByEnemy += OnKilledByEnemy;
         Events.OnDamagedByPhysGrabObject += OnDamagedByPhysGrabObject;

@@ -49,7 +49,7 @@ namespace com.github.valrovia.TwitchTrolling.Twitch.Managers
 
             while (true)
             {
-                yield return new WaitForSeconds(1f);
+                yield return null;
 
                 if (!TwitchEventHandler.CanPlayEvents())
                 {

@@ -66,10 +66,10 @@ public class TwitchTrollingTests : TwitchTrollingTest
 
         Cheer("Alice", 777);
         Cheer("Bob", 111);
-        Cheer("Carol", 150);
-
         Assert.Equal(new[] { "Huntsman" }, Enemies().Select(x => x.enemyName));
         Assert.Equal(13, Spawned("Valuable Manor Bottle").Length);
+
+        Cheer("Carol", 150);
         Assert.Contains("Alice spawned 1x Huntsman by cheering 777 bits", Loader.Screen);
         Assert.Contains("Bob triggered Bottle by cheering 111 bits", Loader.Screen);
         Assert.Contains(Loader.Screen, line => line.StartsWith("Carol triggered ") && line.EndsWith(" by cheering 150 bits"));

@@ -12,6 +12,7 @@ internal static class Assets
     public static GameObject PluginHUDPrefab { get; private set; }
     public static GameObject PluginManagerPrefab { get; private set; }
     public static GameObject EnemyNametagPrefab { get; private set; }
+    public static GameObject TruckPropsPrefab { get; private set; }
     public static MEventSFXList MEventSFXList { get; private set; }
     public static PrefabRef ModCreditsPrefabRef { get; private set; }
 
@@ -28,6 +29,7 @@ internal static class Assets
         PluginHUDPrefab = assetBundle.LoadAsset<GameObject>("PluginHUD");
         PluginManagerPrefab = assetBundle.LoadAsset<GameObject>("PluginManager");
         EnemyNametagPrefab = assetBundle.LoadAsset<GameObject>("EnemyNametag");
+        TruckPropsPrefab = assetBundle.LoadAsset<GameObject>("TruckProps");
         MEventSFXList = assetBundle.LoadAsset<MEventSFXList>("MEventSFXList");
         // The credits are spawned for every player, so they go through the network prefabs.
         ModCreditsPrefabRef = NetworkPrefabs.RegisterNetworkPrefab(assetBundle.LoadAsset<GameObject>("ModCredits"));

@@ -1,4 +1,5 @@
 using BepInEx;
+using com.github.valrovia.TwitchTrolling.Dependencies.MenuLibMod;
 using com.github.valrovia.TwitchTrolling.Managers;
 using com.github.valrovia.TwitchTrolling.MEvents;
 using com.github.valrovia.TwitchTrolling.MonoBehaviours;
@@ -43,6 +44,8 @@ internal class Plugin : BaseUnityPlugin
         EnemyConfigManager.Initialize();
         TwitchIntegrationManager.Initialize();
         PageManager.Initialize();
+        DeathMessageManager.Initialize();
+        PluginMenu.Initialize();
 
         PluginManager.Spawn();
         PluginHUD.Spawn();

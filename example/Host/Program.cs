@@ -122,9 +122,15 @@ while (true)
             Console.WriteLine("> there is no player here");
             break;
         case "hit":
-            EnemyParent enemy = StandInWorld.SpawnEnemy(Word(1), player.transform.position);
-            UnityEngine.Object.Destroy(enemy.gameObject, 0.1f);
-            Console.WriteLine($"> {Word(1)} hits {player.playerName}");
+            EnemyParent enemy = UnityEngine.Object.FindObjectsOfType<EnemyParent>().FirstOrDefault(found => Word(1) == "" || found.enemyName == Word(1));
+            if (enemy == null)
+            {
+                enemy = StandInWorld.SpawnEnemy(Word(1), player.transform.position);
+                UnityEngine.Object.Destroy(enemy.gameObject, 0.1f);
+            }
+
+            enemy.transform.position = player.transform.position;
+            Console.WriteLine($"> {enemy.enemyName} hits {player.playerName}");
             break;
         case "":
             break;

@@ -1,5 +1,5 @@
-// Stand-in for the game's run and level content: the run (main menu, truck, level) with its level
-// points, and the content the game would load as prefabs (enemies, items, valuables), built here
+// Stand-in for the game's run and level content: the run (main menu, truck, level) with its main
+// menu page, its truck screen and its level points, and the content the game would load as prefabs (enemies, items, valuables), built here
 // as plain object trees under one inactive holder.
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +8,29 @@ using UnityEngine.SceneManagement;
 
 public class LevelPoint : MonoBehaviour
 {
+}
+
+/// <summary>
+/// The main menu's page.
+/// </summary>
+public class MenuPageMain : MonoBehaviour
+{
+    public static MenuPageMain instance;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+}
+
+/// <summary>
+/// The screen in the truck, which starts with the truck.
+/// </summary>
+public class TruckScreenText : MonoBehaviour
+{
+    private void Start()
+    {
+    }
 }
 
 public class RunManager : MonoBehaviour
@@ -35,13 +58,14 @@ public class RunManager : MonoBehaviour
         levelCurrent = levelName;
         if (levelName == MenuName)
         {
+            new GameObject("Menu Page Main", typeof(MenuPageMain));
             return;
         }
 
         StandInWorld.SpawnPlayer("Streamer");
         if (levelName == TruckName)
         {
-            new GameObject("Truck");
+            new GameObject("Truck", typeof(TruckScreenText));
             return;
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the MenuLib mod: popup pages, buttons, labels and input fields made of plain UI
-// objects, and the calls that create them.
+// objects, the calls that create them, and elements added to the main menu when it opens.
 using System;
+using System.Collections.Generic;
 using BepInEx;
 using MenuLib.MonoBehaviors;
 using TMPro;
@@ -12,10 +13,29 @@ namespace MenuLib
     public class Plugin : BaseUnityPlugin
     {
         public const string PLUGIN_GUID = "MenuLib";
+
+        private MenuPageMain _builtFor;
+
+        // Each main menu that opens gets the elements added to it.
+        private void Update()
+        {
+            if (MenuPageMain.instance != null && MenuPageMain.instance != _builtFor)
+            {
+                _builtFor = MenuPageMain.instance;
+                MenuAPI.MainMenuBuilders.ForEach(builder => builder(_builtFor.transform));
+            }
+        }
     }
 
     public static class MenuAPI
     {
+        internal static readonly List<Action<Transform>> MainMenuBuilders = new List<Action<Transform>>();
+
+        /// <summary>
+        /// The builder is called with the main menu's page each time the main menu opens.
+        /// </summary>
+        public static void AddElementToMainMenu(Action<Transform> builder) => MainMenuBuilders.Add(builder);
+
         /// <summary>
         /// The page is open once created; its object is named "Menu Page " and the header.
         /// </summary>

@@ -10,15 +10,19 @@ namespace com.github.valrovia.TwitchTrolling.Objects
     public class MessageSettings
     {
         private readonly int? _fontSize;
+        private readonly float? _duration;
+        private readonly int? _backgroundTransparency;
 
         public Color Color { get; }
         public int FontSize => _fontSize ?? ConfigManager.Message_FontSize.Value;
-        public float Duration => ConfigManager.Message_Duration.Value;
-        public int BackgroundTransparency => ConfigManager.Message_BackgroundTransparency.Value;
+        public float Duration => _duration ?? ConfigManager.Message_Duration.Value;
+        public int BackgroundTransparency => _backgroundTransparency ?? ConfigManager.Message_BackgroundTransparency.Value;
 
-        public MessageSettings(int? fontSize = null, Color? color = null)
+        public MessageSettings(int? fontSize = null, Color? color = null, float? duration = null, int? backgroundTransparency = null)
         {
             _fontSize = fontSize;
+            _duration = duration;
+            _backgroundTransparency = backgroundTransparency;
             Color = color ?? Color.white;
         }
     }

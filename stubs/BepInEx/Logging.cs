@@ -39,6 +39,4 @@ public class ManualLogSource
     public string SourceName { get; }
 
     public void Log(LogLevel level, object data) => Logger.Write($"[{level,-7}:{SourceName,10}] {data}");
-
-    public void LogInfo(object data) => Log(LogLevel.Info, data);
 }

@@ -45,7 +45,6 @@ public static class Paths
     /// </summary>
     public static string BepInExRootPath => Path.Combine(AppContext.BaseDirectory, "BepInEx");
     public static string ConfigPath => Path.Combine(BepInExRootPath, "config");
-    public static string PluginPath => Path.Combine(BepInExRootPath, "plugins");
 }
 
 public abstract class BaseUnityPlugin : MonoBehaviour

@@ -47,7 +47,6 @@ public class AudioSource : Behaviour
     public float volume = 1f;
     public bool loop;
     public float maxDistance = 500f;
-    public float spatialBlend;
 
     /// <summary>
     /// The speakers' part: raised when a source starts playing.

@@ -132,8 +132,6 @@ public class MonoBehaviour : Behaviour
     public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
 
     public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutine(routine);
-
-    public void StopAllCoroutines() => EngineLoop.StopCoroutines(this);
 }
 
 public class Transform : Component, IEnumerable

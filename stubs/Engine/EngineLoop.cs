@@ -217,7 +217,5 @@ public class AsyncOperation : YieldInstruction
 
 public static class Debug
 {
-    public static void Log(object message) => Console.WriteLine(message);
-
     public static void LogException(Exception exception) => Console.Error.WriteLine(exception);
 }

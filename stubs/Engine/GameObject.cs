@@ -184,6 +184,4 @@ public sealed class GameObject : Object
 
         transform.SetParentInternal(null);
     }
-
-    public static GameObject Find(string name) => All.FirstOrDefault(gameObject => gameObject.activeInHierarchy && gameObject.name == name);
 }

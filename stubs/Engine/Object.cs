@@ -20,8 +20,6 @@ public partial class Object
 
     public HideFlags hideFlags { get; set; }
 
-    public int GetInstanceID() => _instanceId;
-
     public override string ToString() => $"{name} ({GetType().Name})";
 
     private static bool IsNull(Object obj) => obj is null || obj.IsDestroyed;

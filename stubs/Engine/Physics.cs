@@ -43,7 +43,6 @@ public class Collider : Component
 public struct RaycastHit
 {
     public Collider collider { get; internal set; }
-    public float distance { get; internal set; }
 }
 
 public static class Physics
@@ -77,7 +76,7 @@ public static class Physics
             Collider found = colliders.FirstOrDefault(collider => collider.Contains(origin + step * distance, 0f));
             if (found != null)
             {
-                hit = new RaycastHit { collider = found, distance = distance };
+                hit = new RaycastHit { collider = found };
                 return true;
             }
         }

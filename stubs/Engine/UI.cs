@@ -16,13 +16,8 @@ namespace UnityEngine
     public enum TextAnchor
     {
         UpperLeft,
-        UpperCenter,
         UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
         LowerLeft,
-        LowerCenter,
         LowerRight,
     }
 
@@ -77,7 +72,6 @@ namespace TMPro
     public enum TextAlignmentOptions
     {
         Left,
-        Center,
         Right,
     }
 

@@ -150,8 +150,6 @@ public static class SemiFunc
 
     public static bool RunIsLevel() => RunManager.instance != null && RunManager.instance.levelCurrent == RunManager.LevelName;
 
-    public static bool RunIsLobby() => RunManager.instance != null && RunManager.instance.levelCurrent == RunManager.TruckName;
-
     public static List<PlayerAvatar> PlayerGetAllPlayerAvatarWithinRange(float range, Vector3 position)
     {
         return Object.FindObjectsOfType<PlayerAvatar>().Where(player => Vector3.Distance(player.transform.position, position) <= range).ToList();

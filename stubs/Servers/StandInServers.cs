@@ -42,7 +42,7 @@ public static class StandInServers
 
         var pages = new ConcurrentDictionary<string, Page>();
         var audio = new ConcurrentDictionary<string, byte[]>();
-        var channels = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "channels.json"))).AsArray();
+        var channels = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "channels.json")))["channels"].AsArray();
 
         IResult Fail(int status, string error) => Results.Json(new { success = false, error }, statusCode: status);
         string Token(HttpRequest request) => request.Headers.Authorization.ToString().Replace("Bearer ", "");

@@ -210,9 +210,9 @@ public sealed class WaitForFixedUpdate : YieldInstruction
 {
 }
 
-public class AsyncOperation : YieldInstruction
+public abstract class AsyncOperation : YieldInstruction
 {
-    public virtual bool isDone { get; internal set; }
+    public abstract bool isDone { get; }
 }
 
 public static class Debug

@@ -112,11 +112,7 @@ namespace UnityEngine.Networking
     {
         internal UnityWebRequest Request;
 
-        public override bool isDone
-        {
-            get => Request.Finish();
-            internal set { }
-        }
+        public override bool isDone => Request.Finish();
     }
 
     public class UnityWebRequest : IDisposable

@@ -78,6 +78,8 @@ while (true)
     string[] words = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
     string command = words.Length > 0 ? words[0] : "";
     string Word(int index) => words.Length > index ? words[index] : "";
+    string rest = line.Trim().Substring(command.Length).Trim();
+    PhysGrabObject PhysObject(string name) => name == "" ? null : UnityEngine.Object.FindObjectsOfType<PhysGrabObject>().FirstOrDefault(found => found.name == name);
     GameObject Named(string name) => objects.TryGetValue(name, out GameObject found) && found != null ? found : objects[name] = new GameObject(name);
 
     PlayerAvatar player = PlayerAvatar.instance;
@@ -93,9 +95,8 @@ while (true)
             Console.WriteLine($"> {run.levelCurrent}");
             break;
         case "click":
-            string label = line.Trim().Substring(command.Length).Trim();
-            MenuLib.MonoBehaviors.REPOButton button = UnityEngine.Object.FindObjectsOfType<MenuLib.MonoBehaviors.REPOButton>().LastOrDefault(found => found.labelTMP.text == label);
-            Console.WriteLine(button == null ? $"> no button \"{label}\"" : $"> clicked \"{label}\"");
+            MenuLib.MonoBehaviors.REPOButton button = UnityEngine.Object.FindObjectsOfType<MenuLib.MonoBehaviors.REPOButton>().LastOrDefault(found => found.labelTMP.text == rest);
+            Console.WriteLine(button == null ? $"> no button \"{rest}\"" : $"> clicked \"{rest}\"");
             button?.onClick?.Invoke();
             break;
         case "wait":
@@ -118,19 +119,37 @@ while (true)
             bool found = objects.TryGetValue(Word(1), out GameObject shown) && shown.TryGetMetadata(out var metadata) && metadata.TryGet(Word(2), out value);
             Console.WriteLine(found ? $"> {Word(1)}: {Word(2)} = {value}" : $"> {Word(1)}: no metadata \"{Word(2)}\"");
             break;
-        case "hit" when player == null:
+        case "hit" or "explode" or "trap" or "tumble" when player == null:
             Console.WriteLine("> there is no player here");
             break;
         case "hit":
-            EnemyParent enemy = UnityEngine.Object.FindObjectsOfType<EnemyParent>().FirstOrDefault(found => Word(1) == "" || found.enemyName == Word(1));
-            if (enemy == null)
+            Component hitter = (Component)UnityEngine.Object.FindObjectsOfType<EnemyParent>().FirstOrDefault(found => rest == "" || found.enemyName == rest) ?? PhysObject(rest);
+            if (hitter == null)
             {
-                enemy = StandInWorld.SpawnEnemy(Word(1), player.transform.position);
-                UnityEngine.Object.Destroy(enemy.gameObject, 0.1f);
+                string enemyName = rest != "" ? rest : StandInWorld.Enemies[UnityEngine.Random.Range(0, StandInWorld.Enemies.Count)].spawnObjects[0].GetComponent<EnemyParent>().enemyName;
+                hitter = StandInWorld.SpawnEnemy(enemyName, player.transform.position);
+            }
+            else if (hitter.GetComponentInChildren<HurtCollider>() == null)
+            {
+                new GameObject("Hurt Collider", typeof(HurtCollider)).transform.SetParent(hitter.transform, false);
             }
 
-            enemy.transform.position = player.transform.position;
-            Console.WriteLine($"> {enemy.enemyName} hits {player.playerName}");
+            hitter.transform.position = player.transform.position;
+            Console.WriteLine($"> {hitter.name} hits {player.playerName}");
+            break;
+        case "explode":
+            PhysGrabObject exploding = PhysObject(rest) ?? StandInWorld.SpawnPhysObject(rest == "" ? "Barrel" : rest, player.transform.position);
+            (exploding.GetComponent<ParticleScriptExplosion>() ?? exploding.gameObject.AddComponent<ParticleScriptExplosion>()).Spawn(player.transform.position, 2f, 50, 0);
+            UnityEngine.Object.Destroy(exploding.gameObject);
+            Console.WriteLine($"> {exploding.name} explodes at {player.playerName}");
+            break;
+        case "trap":
+            UnityEngine.Object.Destroy(StandInWorld.SpawnTrap(player.transform.position).gameObject, 0.1f);
+            Console.WriteLine($"> a trap hurts {player.playerName}");
+            break;
+        case "tumble":
+            player.tumble.TumbleOverrideTime(3f);
+            Console.WriteLine($"> {player.playerName} tumbles for 3 s");
             break;
         case "":
             break;

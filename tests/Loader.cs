@@ -32,6 +32,7 @@ internal static class Loader
             Directory.Delete(BepInEx.Paths.BepInExRootPath, true);
         }
 
+        File.Delete(Path.Combine(AppContext.BaseDirectory, "pages.json"));
         BepInEx.Logging.Logger.LineWritten += Log.Add;
         TMPro.TextMeshProUGUI.Rendered += text => Screen.Add(Regex.Replace(text.text, "<[^>]*>", ""));
         Servers = StandInServers.StartAsync("YOUR_CREATE_PAGE_TOKEN").GetAwaiter().GetResult().BaseUrl;

@@ -39,6 +39,8 @@ var (_, servers) = StandIn.Servers.StandInServers.StartAsync("YOUR_CREATE_PAGE_T
 Environment.SetEnvironmentVariable("STANDIN_HOSTS", $"page-backend.example={servers};api.ivr.fi={servers};streamlabs.com={servers}");
 
 RunManager run = StandInWorld.StartGame();
+// The game has run for a while when its loader loads the plug-ins.
+EngineLoop.Run(1f);
 Chainloader.LoadPlugins(
     typeof(com.github.valrovia.MetadataUtils.MyPluginInfo).Assembly,
     typeof(com.github.valrovia.PlayerDamageTracker.MyPluginInfo).Assembly,

@@ -1,5 +1,6 @@
 // Stand-in for the web services the plug-ins call, as one loopback web app: the viewer-page
-// backend, the Twitch channel lookup and the speech service. Everything is kept in memory.
+// backend, the Twitch channel lookup and the speech service. The pages are kept in pages.json beside
+// it, read when it starts; the rest is kept in memory.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -40,11 +41,18 @@ public static class StandInServers
         WebApplication app = builder.Build();
         app.Urls.Add($"http://127.0.0.1:{port}");
 
-        var pages = new ConcurrentDictionary<string, Page>();
+        string pagesFile = Path.Combine(AppContext.BaseDirectory, "pages.json");
+        var json = new JsonSerializerOptions { IncludeFields = true };
+        var pages = File.Exists(pagesFile) ? JsonSerializer.Deserialize<ConcurrentDictionary<string, Page>>(File.ReadAllText(pagesFile), json) : new ConcurrentDictionary<string, Page>();
         var audio = new ConcurrentDictionary<string, byte[]>();
         var channels = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "channels.json")))["channels"].AsArray();
 
         IResult Fail(int status, string error) => Results.Json(new { success = false, error }, statusCode: status);
+        void Save()
+        {
+            lock (pages) File.WriteAllText(pagesFile, JsonSerializer.Serialize(pages, json));
+        }
+
         string Token(HttpRequest request) => request.Headers.Authorization.ToString().Replace("Bearer ", "");
 
         // A page's call answers its failure, or null when the page exists and the token is its own.
@@ -60,6 +68,7 @@ public static class StandInServers
             string urlId = Convert.ToHexString(RandomNumberGenerator.GetBytes(4)).ToLowerInvariant();
             var page = new Page { AccessToken = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)), Payload = await JsonNode.ParseAsync(request.Body) };
             pages[urlId] = page;
+            Save();
             return Results.Json(new { success = true, data = new { urlId, accessToken = page.AccessToken } });
         });
 
@@ -69,6 +78,7 @@ public static class StandInServers
         {
             if (Check(request, urlId, out Page page) is IResult failure) return failure;
             page.Payload = await JsonNode.ParseAsync(request.Body);
+            Save();
             return Results.Json(new { success = true });
         });
 
@@ -82,6 +92,8 @@ public static class StandInServers
                 string Key(JsonObject effect) => $"{effect["type"]}/{effect["name"]}";
                 page.Effects = replace ? effects : page.Effects.Where(old => effects.All(effect => Key(effect) != Key(old))).Concat(effects).ToList();
             }
+
+            Save();
 
             return Results.Json(new { success = true });
         }

@@ -87,11 +87,22 @@ public class TwitchTrollingTests : TwitchTrollingTest
         Assert.Equal(100, AccumulatedBitManger.Get("Alice"));
         Assert.Contains("Alice spawned 2x random enemies by cheering 600 bits", Loader.Screen);
 
+        // While no random enemy can spawn, the bits are kept; once one can, they are spent.
+        ConfigManager.Enemy_Enabled.Value = false;
+        Cheer("Alice", 300);
+        ConfigManager.Enemy_Enabled.Value = true;
+        EnemyConfigManager.EnemyConfigs.ForEach(x => x.Enabled.Value = false);
+        Cheer("Alice", 1);
+        Assert.Equal((2, 401), (Enemies().Length, AccumulatedBitManger.Get("Alice")));
+        EnemyConfigManager.EnemyConfigs.ForEach(x => x.Enabled.Value = true);
+        Cheer("Alice", 1);
+        Assert.Equal((3, 52), (Enemies().Length, AccumulatedBitManger.Get("Alice")));
+
         ConfigManager.TwitchCheerEvent_EnableBitsForRandomEnemy.Value = false;
         Cheer("Alice", 400);
         ConfigManager.TwitchCheerEvent_Enabled.Value = false;
         Cheer("Alice", 400);
-        Assert.Equal((2, 500), (Enemies().Length, AccumulatedBitManger.Get("Alice")));
+        Assert.Equal((3, 452), (Enemies().Length, AccumulatedBitManger.Get("Alice")));
     }
 
     [Theory]

@@ -39,7 +39,7 @@ namespace com.github.valrovia.TwitchTrolling.Twitch.Managers
         /// <summary>
         /// An exact enemy price buys that enemy, else an exact event price that event, else the
         /// random-event price a random event. Other bits add up per viewer, and each whole
-        /// random-enemy price in the total spawns a random enemy.
+        /// random-enemy price in the total spawns a random enemy, while one can spawn.
         /// </summary>
         public static void HandleCheer(TwitchCheerEvent cheerEvent)
         {
@@ -76,7 +76,7 @@ namespace com.github.valrovia.TwitchTrolling.Twitch.Managers
             int total = AccumulatedBitManger.Add(viewer.DisplayName, bits);
             int price = ConfigManager.TwitchCheerEvent_BitsForRandomEnemy.Value;
 
-            if (!ConfigManager.TwitchCheerEvent_EnableBitsForRandomEnemy.Value || total < price) return;
+            if (!ConfigManager.TwitchCheerEvent_EnableBitsForRandomEnemy.Value || !ConfigManager.Enemy_Enabled.Value || EnemyConfigManager.EnabledEnemyConfigs.Count == 0 || total < price) return;
 
             int spawnCount = total / price;
             AccumulatedBitManger.Add(viewer.DisplayName, -spawnCount * price);

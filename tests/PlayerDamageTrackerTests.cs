@@ -133,12 +133,17 @@ public class PlayerDamageTrackerTests : IDisposable
     [Fact]
     public void ATumbleLandingIsCreditedToTheEnemyWhoseImpactIsAtMostFiveSecondsOld()
     {
+        // A trap's hurt just before does not credit the landing a second time.
+        HurtCollider trap = Spawned(StandInWorld.SpawnTrap(Vector3.zero));
+        EngineLoop.Step(0.02f);
+        trap.transform.position = s_Far;
         _player.tumble.TumbleSet(true);
         EnemyParent enemy = Enemy("Trudge", new Vector3(2f, 0f, 0f));
         EngineLoop.Step(0.02f);
         enemy.transform.position = s_Far;
         _player.tumble.TumbleSet(false);
-        Assert.Equal(new[] { "damaged by Trudge" }, _events);
+        Assert.Equal(new[] { "damaged by other Spike Trap", "damaged by Trudge" }, _events);
+        _events.RemoveAt(0);
 
         // An object's impact is credited to the enemy while its impact is recent, then no longer.
         PhysGrabObject crate = Spawned(StandInWorld.SpawnPhysObject("Crate", s_Far));
@@ -153,7 +158,7 @@ public class PlayerDamageTrackerTests : IDisposable
         }
 
         Assert.Equal(new[] { "damaged by Trudge", "damaged by Trudge" }, _events);
-        Assert.Equal(70, _player.playerHealth.health);
+        Assert.Equal(60, _player.playerHealth.health);
     }
 
     [Theory]

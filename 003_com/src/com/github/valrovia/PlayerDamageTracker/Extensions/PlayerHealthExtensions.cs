@@ -75,16 +75,15 @@ internal static class PlayerHealthExtensions
         // PlayerTumble
         if (caller is PlayerTumble)
         {
-            // A tumble hit is credited to the enemy that last set an impact within 5 seconds. The
-            // check below can also fire, so one hit may raise the damaged event twice.
+            // A tumble hit is credited to the enemy that last set an impact within 5 seconds, else
+            // to a recent earlier caller, so one hit raises the damaged event once.
             if (PlayerTumbleExtensions.LastImpactHurtSetEnemy != null && PlayerTumbleExtensions.DurationSinceLastImpactHurtSet <= 5f)
             {
                 ProcessHurtCaller_Enemy(PlayerTumbleExtensions.LastImpactHurtSetEnemy);
             }
-
             // Skipping a PlayerTumble here keeps this call from landing back in this branch.
             // Replaying the old caller also re-stamps its time before the overwrite below.
-            if (LastDamageCaller is not PlayerTumble && DurationSinceLastDamage <= 5f)
+            else if (LastDamageCaller is not PlayerTumble && DurationSinceLastDamage <= 5f)
             {
                 ProcessHurtCaller(LastDamageCaller);
             }

@@ -68,6 +68,13 @@ public class EventTests : TwitchTrollingTest
         Assert.All(ducks, duck => Assert.True(duck.GetComponent<ItemRubberDuck>().itemBattery.isUnchargable));
         Assert.All(ducks, duck => Assert.Null(duck.GetComponent<ItemEquippable>()));
         Assert.All(ducks.Zip(start), pair => Assert.True(Vector3.Distance(pair.First.transform.position, pair.Second) > 1f));
+
+        // A duck on the floor slowed just under MinVelocity (10) is brought back up to it.
+        Rigidbody duck = ducks[0].GetComponent<ItemRubberDuck>().rb;
+        duck.transform.position = Vector3.zero;
+        duck.velocity = new Vector3(9.5f, 0f, 0f);
+        EngineLoop.Run(0.1f);
+        Assert.InRange(duck.velocity.magnitude, 9.99f, 10.01f);
     }
 
     [Fact]

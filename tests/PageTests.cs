@@ -35,6 +35,9 @@ public class PageTests : TwitchTrollingTest
         MEventManager.Events.First(x => x.Name == "Bottle").BitsPrice.Value = 222;
         Loader.WaitFor(() => (int)ServerPage()["payload"]["raidMaxEnemySpawnCount"] == 7
             && ServerPage()["effects"].Any(x => (string)x["name"] == "Bottle" && (int)x["bitPrice"] == 222));
+        // Once the server has the Bottle's change, nothing is left to send again.
+        var changedEffects = typeof(PageManager).GetMethod("GetChangedEffectsPayload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        Loader.WaitFor(() => ((System.Collections.Generic.List<EffectPayload>)changedEffects.Invoke(null, null)).Count == 0);
 
         // The next start has only the saved page to go by.
         typeof(PageManager).GetProperty(nameof(PageManager.CurrentPage)).SetValue(null, null);

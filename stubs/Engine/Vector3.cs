@@ -35,6 +35,8 @@ public struct Vector3
 
     public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 
+    public Vector3 normalized => magnitude > 1E-05f ? this * (1f / magnitude) : zero;
+
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);

@@ -43,7 +43,11 @@ namespace com.github.valrovia.TwitchTrolling.MEvents
         public AudioClip AudioClip
         {
             get => GetAudioClip();
-            set => _audioClip = value;
+            set
+            {
+                _audioClip = value;
+                _cachedAudioClips.Clear();
+            }
         }
 
         [Range(0f, 3f)]

@@ -152,7 +152,7 @@ internal static class PageManager
             if (effectsPayload.Count == 0) return;
         }
 
-        PageRequestHelper.SetOrUpdateEffects(action, CurrentPage, effectsPayload, HandleSetOrUpdateEffectsResult);
+        PageRequestHelper.SetOrUpdateEffects(action, CurrentPage, effectsPayload, response => HandleSetOrUpdateEffectsResult(response, action));
     }
 
 
@@ -233,11 +233,15 @@ internal static class PageManager
         }
     }
 
-    private static void HandleSetOrUpdateEffectsResult(EffectRequestResponse response)
+    private static void HandleSetOrUpdateEffectsResult(EffectRequestResponse response, EffectsAction action)
     {
         if (response.ServerResponse.Success)
         {
-            _lastSentEffectsPayload = response.EffectsPayload;
+            // A Set carries the whole list. An Update carries only the changed effects, which
+            // replace their earlier entries.
+            _lastSentEffectsPayload = action == EffectsAction.Set
+                ? response.EffectsPayload
+                : [.. _lastSentEffectsPayload.Where(x => !response.EffectsPayload.Any(y => y.Type == x.Type && y.Name == x.Name)), .. response.EffectsPayload];
         }
     }
 

@@ -45,11 +45,12 @@ namespace com.github.valrovia.TwitchTrolling.MEvents.BaseEvents
             }
 
             var targetPlayerTransform = targetPlayerAvatar.transform;
-            // The grid is centred 1 unit above the player's feet and extends 20 units out.
+            // The grid is centred 1 unit above the player's feet and extends DefaultRadius out; the
+            // ground checks below reach 20 units down.
             var position = targetPlayerTransform.position + Vector3.up * 1f;
             var spacing = Spacing.Value;
             var gridRadius = 20f;
-            var points = GridUtils.GenerateGridAroundPosition(position, gridRadius, spacing, MinDistanceFromPlayer);
+            var points = GridUtils.GenerateGridAroundPosition(position, DefaultRadius, spacing, MinDistanceFromPlayer);
             Logger.LogDebug($"MEventMinefield: Points count {points.Count}");
 
             // Throws, with nothing spawned, when the grid gives no points at all.

@@ -128,7 +128,7 @@ namespace com.github.valrovia.TwitchTrolling.MEvents.Events
                 // A MinVelocity of 0 never triggers, because a magnitude is never negative.
                 if (velocity < minVelocity)
                 {
-                    rigidbody.velocity *= (minVelocity - velocity);
+                    rigidbody.velocity = rigidbody.velocity.normalized * minVelocity;
                 }
             }
         }

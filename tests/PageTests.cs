@@ -55,6 +55,14 @@ public class PageTests : TwitchTrollingTest
         CheckPageExistsRequestResponse response = null;
         PageManager.OnCheckPageExistsResult += x => response = x;
 
+        // A check that cannot reach the server keeps the saved page.
+        Loader.PointHostsAt("http://127.0.0.1:9");
+        PageManager.CheckPageExists();
+        Loader.WaitFor(() => response != null);
+        Assert.True(PageDataSaveHelper.TryLoadData(out _));
+        Loader.PointHostsAt(Loader.Servers);
+        response = null;
+
         PageManager.CheckPageExists();
         Loader.WaitFor(() => response != null);
 

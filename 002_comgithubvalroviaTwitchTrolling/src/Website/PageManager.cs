@@ -195,10 +195,14 @@ internal static class PageManager
         }
         else
         {
-            // Any failed check clears both the in-memory page and the saved copy, so the next
-            // CheckPageExists has nothing to load.
+            // A failed check clears the in-memory page. The saved copy is deleted only when the
+            // server answered, which the attached page data shows; a check that never reached it
+            // keeps the copy for the next start.
             CurrentPage = null;
-            PageDataSaveHelper.DeleteData();
+            if (response.PageData != null)
+            {
+                PageDataSaveHelper.DeleteData();
+            }
         }
 
         OnCheckPageExistsResult?.Invoke(response);

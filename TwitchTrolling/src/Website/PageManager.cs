@@ -36,7 +36,7 @@ internal static class PageManager
     private static List<EffectPayload> _lastSentEffectsPayload = [];
 
     private static float _pageUpdateCooldown = 0.1f;
-    private static float _timeSincePageUpdateCalled = 0f;
+    private static float _lastPageUpdateCallTime = 0f;
 
 
 
@@ -102,12 +102,12 @@ internal static class PageManager
         var currentTime = Time.realtimeSinceStartup;
         // Calls within 0.1 s of the last accepted call are dropped. The pending coroutine reads
         // settings only after its delay, so changes made inside that window still go out with it.
-        if (currentTime - _timeSincePageUpdateCalled < delay)
+        if (currentTime - _lastPageUpdateCallTime < delay)
         {
             return;
         }
 
-        _timeSincePageUpdateCalled = currentTime;
+        _lastPageUpdateCallTime = currentTime;
 
         // Always delay updating the page payload otherwise rapid calling UpdatePage will consume the rate limit very fast.
         CoroutineRunner.Start(UpdatePageAfterDelay_Coroutine(delay, updateEffects, effectsAction));

@@ -49,7 +49,7 @@ namespace com.github.valrovia.TwitchTrolling.MEvents.BaseEvents
             // ground checks below reach 20 units down.
             var position = targetPlayerTransform.position + Vector3.up * 1f;
             var spacing = Spacing.Value;
-            var gridRadius = 20f;
+            var groundCheckDistance = 20f;
             var points = GridUtils.GenerateGridAroundPosition(position, DefaultRadius, spacing, MinDistanceFromPlayer);
             Logger.LogDebug($"MEventMinefield: Points count {points.Count}");
 
@@ -92,7 +92,7 @@ namespace com.github.valrovia.TwitchTrolling.MEvents.BaseEvents
                 }
 
                 // Raycast down from new point with length of 20
-                if (!isInvalidPoint && HasGroundBelowPoint(point, gridRadius) && !HasHurtColliderBelowPoint(point, gridRadius))
+                if (!isInvalidPoint && HasGroundBelowPoint(point, groundCheckDistance) && !HasHurtColliderBelowPoint(point, groundCheckDistance))
                 {
                     var gameObject = SpawnPhysObject(point);
                     gameObject.SetViewerMetadata(viewerData);

@@ -65,9 +65,9 @@ public static class MetadataRegistry
     private static void RemoveMetadataForScene(Scene scene)
     {
         // Iterate over a copy, because removing from a Dictionary while enumerating it throws.
-        var keysToRemove = new Dictionary<Object, Metadata>(_entries);
+        var entriesCopy = new Dictionary<Object, Metadata>(_entries);
 
-        foreach (var entry in keysToRemove)
+        foreach (var entry in entriesCopy)
         {
             if (entry.Value.Scene == scene)
             {

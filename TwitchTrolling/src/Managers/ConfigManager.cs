@@ -210,9 +210,9 @@ internal static class ConfigManager
 
         // Only these three nametag settings refresh existing nametags. Changing Enabled raises no
         // handler here.
-        EnemyNametag_ShowPlatformIcon.SettingChanged += (_, _) => com.github.valrovia.TwitchTrolling.MonoBehaviours.EnemyNametag.OnConfigSettingsChanged();
-        EnemyNametag_SizeMultiplier.SettingChanged += (_, _) => com.github.valrovia.TwitchTrolling.MonoBehaviours.EnemyNametag.OnConfigSettingsChanged();
-        EnemyNametag_BackgroundTransparency.SettingChanged += (_, _) => com.github.valrovia.TwitchTrolling.MonoBehaviours.EnemyNametag.OnConfigSettingsChanged();
+        EnemyNametag_ShowPlatformIcon.SettingChanged += (_, _) => EnemyNametag.OnConfigSettingsChanged();
+        EnemyNametag_SizeMultiplier.SettingChanged += (_, _) => EnemyNametag.OnConfigSettingsChanged();
+        EnemyNametag_BackgroundTransparency.SettingChanged += (_, _) => EnemyNametag.OnConfigSettingsChanged();
 
         // - Twitch Chat Commands -
         TwitchChatCommands_Enabled = ConfigHelper.Bind("- Twitch Chat Commands -", "Enabled", true, "Enable Twitch chat commands.");

@@ -36,7 +36,7 @@ namespace com.github.valrovia.TwitchTrolling.Website
             string url = "https://api.ivr.fi/v2/twitch/user?login=" + Uri.EscapeDataString(username);
 
             using UnityWebRequest request = UnityWebRequest.Get(url);
-            request.SetRequestHeader("User-Agent", "TwitchTrolling/1.12.0");
+            request.SetRequestHeader("User-Agent", $"{MyPluginInfo.PLUGIN_NAME}/{MyPluginInfo.PLUGIN_VERSION}");
             request.downloadHandler = new DownloadHandlerBuffer();
 
             yield return request.SendWebRequest();

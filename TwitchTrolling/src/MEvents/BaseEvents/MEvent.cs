@@ -188,7 +188,7 @@ namespace com.github.valrovia.TwitchTrolling.MEvents.BaseEvents
 
         protected Coroutine StartCoroutine(IEnumerator routine)
         {
-            return CoroutineRunner.Start(routine) ?? null;
+            return CoroutineRunner.Start(routine);
         }
 
         protected void StopCoroutine(Coroutine routine)

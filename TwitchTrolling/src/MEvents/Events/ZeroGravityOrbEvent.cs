@@ -30,13 +30,12 @@ namespace com.github.valrovia.TwitchTrolling.MEvents.Events
             public const float DefaultEnemyStunDuration = 5f;
 
             /// <summary>
-            /// These match the constants above; ActivateCoroutine overwrites them from config right
-            /// after AddComponent.
+            /// ActivateCoroutine overwrites these from config right after AddComponent.
             /// </summary>
-            public float Duration = 4f;
-            public float Force = 10f;
-            public bool TumblePlayer = true;
-            public float EnemyStunDuration = 5f;
+            public float Duration = DefaultDuration;
+            public float Force = DefaultForce;
+            public bool TumblePlayer = DefaultTumblePlayer;
+            public float EnemyStunDuration = DefaultEnemyStunDuration;
 
             private ItemOrb _itemOrb;
             private List<PlayerAvatar> _playerAvatars = [];

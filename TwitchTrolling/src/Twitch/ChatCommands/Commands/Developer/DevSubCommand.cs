@@ -70,7 +70,7 @@ internal class DevSubCommand : TwitchCommand
         else if (int.TryParse(tierRaw, out int tierInt))
         {
             // numeric 1/2/3
-            try { tier = (SubTier)tierInt; } catch { /* keep default */ }
+            tier = (SubTier)tierInt;
         }
 
         // 3) optional months (default 1)

@@ -4,7 +4,6 @@ using REPOLib.Extensions;
 using com.github.valrovia.TwitchTrolling.Extensions;
 using com.github.valrovia.TwitchTrolling.MonoBehaviours;
 using com.github.valrovia.TwitchTrolling.TTS;
-using com.github.valrovia.TwitchTrolling.TTS.Voices;
 
 namespace com.github.valrovia.TwitchTrolling.Twitch.ChatCommands.Commands.Developer;
 
@@ -45,14 +44,14 @@ internal class DevTTSCommand : TwitchCommand
         }
 
         // Only validates the voice. The request below still uses the name.
-        if (!TextToSpeech.TryGetVoiceByName(voiceName, out MTTSVoice voice))
+        if (!TextToSpeech.TryGetVoiceByName(voiceName, out _))
         {
             return;
         }
 
         // amplify is captured now, so the value parsed for this message is the one applied when
         // the clip arrives.
-        TextToSpeech.RequestAudio(voiceName, message, (AudioClip clip) => OnClipReady(clip, amplify));
+        TextToSpeech.RequestAudio(voiceName, message, clip => OnClipReady(clip, amplify));
     }
 
     /// <summary>

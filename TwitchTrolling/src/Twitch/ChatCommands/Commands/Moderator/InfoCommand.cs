@@ -29,7 +29,7 @@ internal class InfoCommand : TwitchCommand
         bool isRaidEventEnabled = TwitchIntegrationManager.IsRaidEventEnabled;
         MessageSettings settings = new(fontSize: 25);
 
-        MessageManager.Instance?.ShowMessage("--- TwitchTrolling v1.12.0 Info ---", settings);
+        MessageManager.Instance?.ShowMessage($"--- {MyPluginInfo.PLUGIN_NAME} v{MyPluginInfo.PLUGIN_VERSION} Info ---", settings);
 
         // With all three sources disabled, only the header and this line are shown.
         if (!isSubEventEnabled && !isCheerEventEnabled && !isRaidEventEnabled)

@@ -44,9 +44,9 @@ internal class ViewAllBitsCommand : TwitchCommand
         // order.
         Dictionary<string, int> bits = AccumulatedBitManger.AccumulatedBits
             .OrderByDescending(x => x.Value)
-            .ToDictionary(a => a.Key,
-                          b => b.Value);
+            .ToDictionary(x => x.Key,
+                          x => x.Value);
 
-        MessageManager.Instance?.ShowMessage($"{Utils.GetFormattedKeyValuePairMessage(bits, messageCount, "{key} {value} bits")}");
+        MessageManager.Instance?.ShowMessage(Utils.GetFormattedKeyValuePairMessage(bits, messageCount, "{key} {value} bits"));
     }
 }

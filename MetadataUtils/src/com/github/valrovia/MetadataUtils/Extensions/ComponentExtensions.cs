@@ -11,15 +11,12 @@ public static class ComponentExtensions
     /// With targetGameObject true, the key is the component's GameObject, so all of its components
     /// and GameObjectExtensions share one Metadata. With false, the key is the component itself.
     /// </summary>
-    public static bool HasMetadata(this Component component, bool targetGameObject = true)
+    public static bool HasMetadata(this Component component, bool targetGameObject = _defaultTargetGameObject)
     {
         Object obj = GetObject(component, targetGameObject);
         return MetadataRegistry.HasMetadata(obj);
     }
 
-    /// <summary>
-    /// This has the same value as HasMetadata's literal default, so the two must stay in step.
-    /// </summary>
     private const bool _defaultTargetGameObject = true;
 
     public static Metadata GetOrCreateMetadata(this Component component, bool targetGameObject = _defaultTargetGameObject)

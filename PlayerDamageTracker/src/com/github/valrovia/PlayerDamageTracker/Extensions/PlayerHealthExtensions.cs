@@ -214,6 +214,5 @@ internal static class PlayerHealthExtensions
         {
             Events.InvokeOnKilledByEnemy(enemyParent);
         }
-        return;
     }
 }
